@@ -75,6 +75,96 @@ namespace CSPInterfaceDotNet
         CSPTYPE_UNIT_MILLI = 0x0000
     }
 
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct SYSTEMTIME
+    {
+
+        /// WORD
+        public ushort wYear;
+
+        /// WORD
+        public ushort wMonth;
+
+        /// WORD
+        public ushort wDayOfWeek;
+
+        /// WORD
+        public ushort wDay;
+
+        /// WORD
+        public ushort wHour;
+
+        /// WORD
+        public ushort wMinute;
+
+        /// WORD
+        public ushort wSecond;
+
+        /// WORD
+        public ushort wMilliseconds;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSP_TWO_CHANNEL
+    {
+
+        /// float
+        public float Value0;
+
+        /// float
+        public float Value1;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSPCTL_PARAM_MEASURE
+    {
+
+        /// CSPTYPE_MEASURE_UNIT_CODE
+        public E_CSPTYPE_CODE_UNIT Unit;
+
+        /// unsigned int (ms between two measures)
+        public uint NotifyPeriod;
+
+        /// SCHEDULER_TYPE
+        public E_SCHEDULER_TYPE Scheduler;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSPCTL_PARAM_STATUS
+    {
+
+        /// unsigned int
+        public uint NotifyPeriod;
+
+        /// CSPTYPE_TWO_CHANNEL
+        public CSP_TWO_CHANNEL SatThreshold;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSPCTL_PARAM_ALARM
+    {
+
+        /// ALARM_METHOD
+        public E_ALARM_METHOD Method;
+
+        /// CSPTYPE_TWO_CHANNEL
+        public CSP_TWO_CHANNEL AlertThreshold;
+
+        /// CSPTYPE_TWO_CHANNEL
+        public CSP_TWO_CHANNEL AlarmThreshold;
+
+        /// float
+        public float Hysteresis;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSPCTL_SUPPORTED_UNITS
+    {
+
+        /// unsigned int (bit n set: unit code n of E_CSPTYPE_CODE_UNIT is supported)
+        public uint UnitMask;
+    }
+
     /// <summary>
     /// The native side fills this in order. Every enum field is marshalled as a 4-byte int, and
     /// each bool as a 4-byte Win32 BOOL because of UnmanagedType.Bool. Changing either marshalling
@@ -245,6 +335,86 @@ namespace CSPInterfaceDotNet
         /// bool
         [MarshalAs(UnmanagedType.Bool)]
         public bool SaturationState1;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSP_SCAN_OBJ
+    {
+
+        /// CSPTYPE_UTC_DATE
+        public SYSTEMTIME UTCTime;
+
+        /// CSP_SCAN_EVENT_TYPE
+        public E_CSP_SCAN_EVENT_TYPE Event;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSP_EVENT_OBJ
+    {
+
+        /// HANDLE
+        public IntPtr hCSPDevice;
+
+        /// CSPTYPE_UTC_DATE
+        public SYSTEMTIME UTCTime;
+
+        /// CSP_EVENT_TYPE
+        public E_CSP_EVENT_TYPE Event;
+
+        /// CSP_PROBE_STATUS
+        public E_CSP_PROBE_STATUS ProbeStatus;
+
+        /// CSP_MEDIUM
+        public CSP_MEDIUM Medium;
+
+        /// CSP_PROBE
+        public CSP_PROBE Probe;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSP_SUPREP_OBJ
+    {
+
+        /// HANDLE
+        public IntPtr hCSPDevice;
+
+        /// CSPTYPE_UTC_DATE
+        public SYSTEMTIME UTCTime;
+
+        /// CSP_EVENT_TYPE
+        public E_CSP_EVENT_TYPE Event;
+
+        /// CSPTYPE_RF_DEVICE_TYPE
+        public E_CSPTYPE_RF_DEVICE_TYPE DeviceType;
+
+        /// CSP_MEDIUM
+        public CSP_MEDIUM Medium;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CSP_ALARM_OBJ
+    {
+
+        /// HANDLE
+        public IntPtr hCSPDevice;
+
+        /// CSPTYPE_UTC_DATE
+        public SYSTEMTIME UTCTime;
+
+        /// CSP_EVENT_TYPE
+        public E_CSP_EVENT_TYPE Event;
+
+        /// ALARM_TYPE
+        public E_ALARM_TYPE AlarmType;
+
+        /// CSPTYPE_TWO_CHANNEL
+        public CSP_TWO_CHANNEL Value;
+
+        /// CSPTYPE_TWO_CHANNEL
+        public CSP_TWO_CHANNEL Threshold;
+
+        /// CSPTYPE_MEASURE_UNIT_CODE
+        public E_CSPTYPE_CODE_UNIT Unit;
     }
 
     public enum E_ALARM_METHOD
