@@ -161,7 +161,7 @@ namespace CSPInterfaceDotNet
     public struct CSPCTL_SUPPORTED_UNITS
     {
 
-        /// unsigned int (bit n set: unit code n of E_CSPTYPE_CODE_UNIT is supported)
+        /// unsigned int (bit n set: unit code n is supported)
         public uint UnitMask;
     }
 

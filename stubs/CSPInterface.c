@@ -61,16 +61,14 @@ static uint32_t pop(int q, void *message, size_t size)
 }
 
 /* UTF-16 to UTF-8, for the basic plane. */
-static char *to_utf8(char *dst, size_t capacity, const TCHAR *src, size_t length)
+static void to_utf8(char *dst, size_t capacity, const TCHAR *src, size_t length)
 {
-	char *start = dst;
 	for (char *end = dst + capacity - 3; src && length-- && *src && dst < end; src++) {
 		if (*src >= 0x800) *dst++ = 0xE0 | *src >> 12, *dst++ = 0x80 | (*src >> 6 & 0x3F);
 		else if (*src >= 0x80) *dst++ = 0xC0 | *src >> 6;
 		*dst++ = *src < 0x80 ? *src : 0x80 | (*src & 0x3F);
 	}
 	*dst = 0;
-	return start;
 }
 
 static int is_ip(int32_t type) { return type >= CSP_MEDIUM_LAN && type <= CSP_MEDIUM_ETHERNET; }
@@ -78,7 +76,8 @@ static int is_ip(int32_t type) { return type >= CSP_MEDIUM_LAN && type <= CSP_ME
 /* The port name or the address that tells a medium. */
 static char *medium_name(const CSP_MEDIUM *m, char name[48])
 {
-	return is_ip(m->MediumType) ? to_utf8(name, 48, m->IP_Address, 15) : to_utf8(name, 48, m->NameSerial, 12);
+	to_utf8(name, 48, is_ip(m->MediumType) ? m->IP_Address : m->NameSerial, is_ip(m->MediumType) ? 15 : 12);
+	return name;
 }
 
 static SLOT *find_medium(const CSP_MEDIUM *m)

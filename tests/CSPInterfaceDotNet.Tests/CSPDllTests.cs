@@ -6,11 +6,11 @@ using static CSPInterfaceDotNet.E_CSPCTL_FUNCTION;
 using static CSPInterfaceDotNet.E_CSP_CONNECTION_STATE;
 using static CSPInterfaceDotNet.E_CSP_EVENT_TYPE;
 using static CSPInterfaceDotNet.E_CSP_MEDIUM_TYPE;
+using static CSPInterfaceDotNet.E_SEARCH_METHOD_TYPE;
 
 namespace CSPInterfaceDotNet.Tests;
 
-// Calls CSPDll as a caller would, on the stand-in with CSP_STUB_RATE unset (a field of 1 and 0).
-// The stand-in holds global state: each test opens and closes it, one at a time.
+// Calls CSPDll on the stand-in, CSP_STUB_RATE unset (a field of 1 and 0); each test opens and closes it.
 public sealed class CSPDllTests : IDisposable
 {
     delegate uint Getter<T>(ref T message);
@@ -43,6 +43,8 @@ public sealed class CSPDllTests : IDisposable
 
     static E_CSPCTL_ERR Add(CSP_MEDIUM medium) => Io(0, CSPCTL_FCT_WRITE_SEARCH_CSPDEVICE_PARAM, medium);
 
+    static E_CSPCTL_ERR Search(E_SEARCH_METHOD_TYPE method) => Io(0, CSPCTL_FCT_ACTION_START_SEARCH_CSPDEVICE, (int)method);
+
     static T[] Read<T>(nint device, E_CSPCTL_FUNCTION code, int capacity = 1)
     {
         Assert.Equal(CSPCTL_ERR_NONE, Io(device, code, null, capacity, out T[] items, out _));
@@ -69,7 +71,7 @@ public sealed class CSPDllTests : IDisposable
     static nint FindProbe(E_CSP_MEDIUM_TYPE type, string name, bool connect = true)
     {
         Add(Medium(type, name));
-        Ok(0, CSPCTL_FCT_ACTION_START_SEARCH_CSPDEVICE, (int)E_SEARCH_METHOD_TYPE.ON_DEMAND_SEARCH);
+        Assert.Equal(CSPCTL_ERR_NONE, Search(ON_DEMAND_SEARCH));
         nint probe = Assert.Single(Drain<CSP_EVENT_OBJ>(GetCSPConnectMessage)).hCSPDevice;
         if (connect)
             Ok(probe, CSPCTL_FCT_ACTION_CONNECT_PROBE);
@@ -114,8 +116,7 @@ public sealed class CSPDllTests : IDisposable
     {
         var media = new[] { Medium(CSP_MEDIUM_SERIAL, "COM1"), Medium(CSP_MEDIUM_LAN, "127.0.0.1") };
         Assert.All(media, medium => Add(medium));
-        for (int search = 0; search < 2; search++)
-            Ok(0, CSPCTL_FCT_ACTION_START_SEARCH_CSPDEVICE, (int)E_SEARCH_METHOD_TYPE.ON_DEMAND_SEARCH);
+        Assert.Equal((CSPCTL_ERR_NONE, CSPCTL_ERR_NONE), (Search(ON_DEMAND_SEARCH), Search(ON_DEMAND_SEARCH)));
         Assert.Equal("0101", string.Concat(Drain<CSP_SCAN_OBJ>(GetCSPScanMessage).Select(scan => (int)scan.Event)));
         var found = Drain<CSP_EVENT_OBJ>(GetCSPConnectMessage);
         Assert.Equal(media.Select(medium => (CSP_EVENT_NEW_OBJ, medium with { ConnectionState = CSP_CONNECTION_DISCONNECT }, E_RAD_TYPE.GAMMA)), found.Select(f => (f.Event, f.Medium, f.Probe.RadiationType0)));
@@ -124,6 +125,7 @@ public sealed class CSPDllTests : IDisposable
         Ok(0, CSPCTL_FCT_ACTION_REMOVE_SEARCH_CSPDEVICE_PARAM, media[0]);
         Assert.Equal((CSP_EVENT_DELETED_OBJ, handles[0]), Drain<CSP_EVENT_OBJ>(GetCSPConnectMessage).Select(f => (f.Event, f.hCSPDevice)).Single());
         Assert.Equal((CSPCTL_ERR_ARG_HANDLE, CSPCTL_ERR_ALREADY_NOT_SEARCHING), (Io(handles[0], CSPCTL_FCT_ACTION_CONNECT_PROBE), Io(0, CSPCTL_FCT_ACTION_STOP_SEARCH_CSPDEVICE)));
+        Assert.Equal((CSPCTL_ERR_NONE, CSPCTL_ERR_ALREADY_SEARCHING), (Search(PERMANENT_SEARCH), Search(PERMANENT_SEARCH)));
     }
 
     [Fact]
