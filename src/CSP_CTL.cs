@@ -297,16 +297,10 @@ namespace CSPInterfaceDotNet
 
     /// <summary>
     /// Field order must match the native structure byte for byte under sequential layout.
-    /// SaturationState0 comes before the handle and SaturationState1 comes last, so keep both
-    /// exactly where they are.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public struct CSP_STATUS_OBJ
     {
-
-        /// bool
-        [MarshalAs(UnmanagedType.Bool)]
-        public bool SaturationState0;
 
         /// <summary>
         /// Identifies the device the status belongs to. It is an opaque native pointer, copied as
@@ -331,6 +325,10 @@ namespace CSPInterfaceDotNet
 
         /// CSP_EVENT_TYPE
         public E_CSP_EVENT_TYPE Event;
+
+        /// bool
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool SaturationState0;
 
         /// bool
         [MarshalAs(UnmanagedType.Bool)]

@@ -114,8 +114,8 @@ static void update_status(SLOT *s, int32_t event)
 	CSP_TWO_CHANNEL sat = s->probe.StatusSetting.SatThreshold, value = s->last.SmoothedValue;
 	int sat0 = sat.Value0 != 0 && value.Value0 >= sat.Value0, sat1 = sat.Value1 != 0 && value.Value1 >= sat.Value1;
 	int32_t was = s->status.Status;
-	s->status = (CSP_STATUS_OBJ){sat0, s->handle, now(), sat0 || sat1 ? CSPTYPE_STATUS_SAT_CPT : CSPTYPE_STATUS_OK,
-		value, sat, s->probe.MeasureSetting.Unit, event < 0 ? CSP_EVENT_UPDATE_OBJ : event, sat1};
+	s->status = (CSP_STATUS_OBJ){s->handle, now(), sat0 || sat1 ? CSPTYPE_STATUS_SAT_CPT : CSPTYPE_STATUS_OK,
+		value, sat, s->probe.MeasureSetting.Unit, event < 0 ? CSP_EVENT_UPDATE_OBJ : event, sat0, sat1};
 	if (event >= 0 || s->status.Status != was) push(CSP_QUEUE_STATUS, &s->status, sizeof s->status);
 }
 

@@ -178,6 +178,7 @@ public sealed class CSPDllTests : IDisposable
         Measure();
         Assert.Equal(CSP_EVENT_UPDATE_OBJ, Drain<CSP_STATUS_OBJ>(GetCSPStatusMessage)[^1].Event);
         Assert.True(Read<CSP_STATUS_OBJ>(probe, CSPCTL_FCT_READ_CURRENT_STATUS)[0] is { SaturationState0: true, Status: E_CSPTYPE_CODE_STATUS.CSPTYPE_STATUS_SAT_CPT, SaturationState1: false } status && status.hCSPDevice == probe);
+        Assert.Equal(0, Marshal.OffsetOf<CSP_STATUS_OBJ>("hCSPDevice"));
     }
 
     [Fact]
