@@ -162,9 +162,12 @@ public sealed class CSPDllTests : IDisposable
     public void Measures()
     {
         nint probe = FindProbe(CSP_MEDIUM_SERIAL, "COM1");
-        for (int count = 1; count <= 3; count++)
-            Assert.Equal((probe, E_CSPTYPE_CODE_UNIT.CSPTYPE_UNIT_GAMMA_SI_SvpH, 1f, 0f, count, count, 1000u * (uint)count),
-                Measure() is var m ? (m.hCSPDevice, m.Unit, m.InstantaneousValue.Value0, m.InstantaneousValue.Value1, m.IntegratedValueCount.Value0, m.IntegratedValue.Value0, m.IntegratedTime) : default);
+        for (uint count = 1; count <= 3; count++)
+        {
+            var m = Measure();
+            Assert.Equal((probe, E_CSPTYPE_CODE_UNIT.CSPTYPE_UNIT_GAMMA_SI_SvpH, 1f, 0f, count, count, 1000 * count),
+                (m.hCSPDevice, m.Unit, m.InstantaneousValue.Value0, m.InstantaneousValue.Value1, m.IntegratedValueCount.Value0, m.IntegratedValue.Value0, m.IntegratedTime));
+        }
         Assert.True(Read<CSP_MEASURE_OBJ>(probe, CSPCTL_FCT_READ_LAST_MEASURE)[0] is { IsLastMeasure: true, IntegratedTime: 3000 });
         Ok(probe, CSPCTL_FCT_ACTION_DISCONNECT_PROBE);
         Assert.Equal(CSPCTL_ERR_NO_PROBE, Io(probe, CSPCTL_FCT_READ_CURRENT_MEASURE, null, 1, out CSP_MEASURE_OBJ[] _, out _));
