@@ -386,7 +386,8 @@ GETTER(GetCSPStatusMessage, CSP_STATUS_OBJ, CSP_QUEUE_STATUS)
 /* Polling an empty measure queue stands for one notify period: each connected probe measures first. */
 uint32_t GetCSPMeasureMessage(CSP_MEASURE_OBJ *m)
 {
-	for (size_t i = 0, empty = !queues[CSP_QUEUE_MESURE].count; empty && i < nslots; i++)
-		if (slots[i].handle && slots[i].state == CSP_CONNECTION_CONNECT) measure(&slots[i]);
+	if (!queues[CSP_QUEUE_MESURE].count)
+		for (size_t i = 0; i < nslots; i++)
+			if (slots[i].handle && slots[i].state == CSP_CONNECTION_CONNECT) measure(&slots[i]);
 	return pop(CSP_QUEUE_MESURE, m, sizeof *m);
 }
